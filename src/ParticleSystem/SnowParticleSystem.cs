@@ -268,19 +268,19 @@ namespace ParticleSystems
 
 		public override void Draw( Matrix View, Matrix Projection, Effect effect, ref RenderTarget2D RenderTarget )
 		{
-			CullMode Culling = _Device.RenderState.CullMode;
-			_Device.RenderState.CullMode = CullMode.None;
-			_Device.SetRenderTarget( 0, RenderTarget );
+			RasterizerState Culling = _Device.RasterizerState;
+			_Device.RasterizerState = RasterizerState.CullNone;
+			_Device.SetRenderTarget( RenderTarget );
 			_Device.Clear( ClearOptions.Target, Vector4.Zero, 1.0f, 0 );
 
 			//Create Data Buffers
-			_VertexBuffer = new VertexBuffer( _Device, _Vertices.Length * VertexPositionTexture.SizeInBytes, BufferUsage.WriteOnly );
+			_VertexBuffer = new VertexBuffer( _Device, typeof( VertexPositionTexture ), _Vertices.Length, BufferUsage.WriteOnly );
 			_VertexBuffer.SetData<VertexPositionTexture>( _Vertices );
 
-			_IndexBuffer = new IndexBuffer( _Device, typeof( int ), _Indices.Length, BufferUsage.WriteOnly );
+			_IndexBuffer = new IndexBuffer( _Device, IndexElementSize.ThirtyTwoBits, _Indices.Length, BufferUsage.WriteOnly );
 			_IndexBuffer.SetData<int>( _Indices );
 
-			_VertexDeclaration = new VertexDeclaration( _Device, VertexPositionTexture.VertexElements );
+			_VertexDeclaration = VertexPositionTexture.VertexDeclaration;
 
 			//Create Transforms
 			Matrix Scale = Matrix.CreateScale( 0.2f );
@@ -294,24 +294,17 @@ namespace ParticleSystems
 			effect.Parameters["gProjectionXf"].SetValue( Projection );
 			effect.Parameters["gWorldITXf"].SetValue( Matrix.Invert( World ) );
 
-			effect.Begin();
 			EffectPass pass = effect.CurrentTechnique.Passes[0];
 
-			pass.Begin();
+			pass.Apply();
 
-			_Device.VertexDeclaration = _VertexDeclaration;
 			_Device.Indices = _IndexBuffer;
-			_Device.Vertices[0].SetSource( _VertexBuffer, 0, VertexPositionTexture.SizeInBytes );
+			_Device.SetVertexBuffer( _VertexBuffer );
 
 			_Device.DrawIndexedPrimitives( PrimitiveType.TriangleList, 0, 0, _Vertices.Length, 0, _Indices.Length / 3 );
 
-
-			pass.End();
-
-			effect.End();
-
-			_Device.SetRenderTarget( 0, null );
-			_Device.RenderState.CullMode = Culling;
+			_Device.SetRenderTarget( null );
+			_Device.RasterizerState = Culling;
 		}
 		#endregion
 	}
