@@ -65,19 +65,21 @@ namespace ParticleSystems
 				Writer.Write( Code.Length );
 				Writer.Write( Encoding.ASCII.GetBytes( Code ) );
 				Writer.Write( (byte)0 );
-				Writer.Write( (byte)( IsVertexShader ? 1 : 0 ) );
 				if ( IsVertexShader )
 				{
+					//constant buffer 0, and the attribute vs_v0 for the position
+					Writer.Write( (byte)1 );
 					Writer.Write( (byte)0 );
-				}
-
-				Writer.Write( (byte)( IsVertexShader ? 1 : 0 ) );
-				if ( IsVertexShader )
-				{
+					Writer.Write( (byte)1 );
 					Writer.Write( "vs_v0" );
 					Writer.Write( (byte)VertexElementUsage.Position );
 					Writer.Write( (byte)0 );
 					Writer.Write( (short)0 );
+				}
+				else
+				{
+					Writer.Write( (byte)0 );
+					Writer.Write( (byte)0 );
 				}
 			}
 
