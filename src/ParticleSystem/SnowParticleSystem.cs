@@ -193,6 +193,7 @@ namespace ParticleSystems
 
 				foreach ( ParticleForce Force in _Forces )
 				{
+					ParticleNormal = Particle.Normal;
 					WindEffect = Vector3.Dot( Force.Direction, Particle.Normal );
 
 					if ( WindEffect > 0 )
@@ -274,6 +275,8 @@ namespace ParticleSystems
 			_Device.Clear( ClearOptions.Target, Vector4.Zero, 1.0f, 0 );
 
 			//Create Data Buffers
+			_VertexBuffer?.Dispose();
+			_IndexBuffer?.Dispose();
 			_VertexBuffer = new VertexBuffer( _Device, typeof( VertexPositionTexture ), _Vertices.Length, BufferUsage.WriteOnly );
 			_VertexBuffer.SetData<VertexPositionTexture>( _Vertices );
 

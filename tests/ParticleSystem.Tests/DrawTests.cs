@@ -31,6 +31,10 @@ namespace ParticleSystems.Tests
 				Assert.Contains( Pixels, Pixel => Pixel.A > 0 );
 				Assert.Empty( Device.GetRenderTargets() );
 				Assert.Same( RasterizerState.CullClockwise, Device.RasterizerState );
+
+				IndexBuffer FirstIndices = Device.Indices;
+				Snow.Draw( View, Projection, FlakeEffect, ref Target );
+				Assert.True( FirstIndices.IsDisposed );
 			}
 		}
 	}

@@ -20,12 +20,12 @@ namespace ParticleSystems.Tests
 
 		private static readonly Vector3 _RotationSpeed = new Vector3( 0.01f, 0.02f, 0.03f );
 
-		private static SnowParticle StepOneFlake( float AngleX, ParticleForce Force )
+		private static SnowParticle StepOneFlake( float AngleX, ParticleForce Force, int Winds = 1 )
 		{
 			SnowProbe Snow = new SnowProbe( 1 );
 			SnowParticle Flake = new SnowParticle( new Vector3( 5, 10, -20 ), new Vector3( AngleX, 0, 0 ), _RotationSpeed );
 			Snow.Flakes[0] = Flake;
-			if ( Force != null )
+			for ( int Wind = 0; Force != null && Wind < Winds; Wind++ )
 			{
 				Snow.AddForce( Force );
 			}
@@ -68,13 +68,14 @@ namespace ParticleSystems.Tests
 		}
 
 		//an upright flake faces 0,0,-1. Wind along the normal turns the normal against it, is cut to length 1
-		//and slows the tumbling; wind across it pushes with a tenth of its strength
+		//and slows the tumbling; wind across it pushes with a tenth of its strength; two winds push as their sum
 		[Theory]
-		[InlineData( 0, 0, -5, 3.0f, 0, 0, 1, 0.25f )]
-		[InlineData( 1, 0, 0, 0.1f, -0.01f, 0, -0.01f, 1.0f )]
-		public void AddForceChangesWhereFlakesGo( float DirectionX, float DirectionY, float DirectionZ, float Strength, float PushX, float PushY, float PushZ, float SpeedFactor )
+		[InlineData( 0, 0, -5, 3.0f, 1, 0, 0, 1, 0.25f )]
+		[InlineData( 1, 0, 0, 0.1f, 1, -0.01f, 0, -0.01f, 1.0f )]
+		[InlineData( 0, 0, -1, 0.1f, 2, 0, 0, 0.4f, 0.25f )]
+		public void AddForceChangesWhereFlakesGo( float DirectionX, float DirectionY, float DirectionZ, float Strength, int Winds, float PushX, float PushY, float PushZ, float SpeedFactor )
 		{
-			SnowParticle Flake = StepOneFlake( 0, new ParticleForce( new Vector3( DirectionX, DirectionY, DirectionZ ), Strength, 0 ) );
+			SnowParticle Flake = StepOneFlake( 0, new ParticleForce( new Vector3( DirectionX, DirectionY, DirectionZ ), Strength, 0 ), Winds );
 
 			AssertNear( new Vector3( 5 + PushX, 10 - 0.21f + PushY, -20 + PushZ ), Flake.Position );
 			AssertNear( _RotationSpeed * SpeedFactor, Flake.RotationAngles );
