@@ -90,7 +90,7 @@ namespace ParticleSystems
 				//Create a random particle position around the origin
 				X = ( ( (float)Rand.NextDouble() * 2 ) - 1 ) * 200 + ( 0.0f );
 				Y = ( ( (float)Rand.NextDouble() * 2 ) - 1 ) * 150 + ( 0.0f );
-				Z = ( ( (float)Rand.NextDouble() * 2 ) - 1 ) * 100 + ( -100.0f ); ;
+				Z = ( ( (float)Rand.NextDouble() * 2 ) - 1 ) * 100 + ( -100.0f );
 				Position = new Vector3( X, Y, Z );
 
 				//Randomize initial rotation angle around every axis
@@ -189,11 +189,10 @@ namespace ParticleSystems
 				float WindStrength = 0;
 				float WindEffect = 0;
 				Vector3 TotalForce = Vector3.Zero;
-				Vector3 ParticleNormal = new Vector3( Particle.Normal.X, Particle.Normal.Y, Particle.Normal.Z );
 
 				foreach ( ParticleForce Force in _Forces )
 				{
-					ParticleNormal = Particle.Normal;
+					Vector3 ParticleNormal = Particle.Normal;
 					WindEffect = Vector3.Dot( Force.Direction, Particle.Normal );
 
 					if ( WindEffect > 0 )
@@ -203,7 +202,7 @@ namespace ParticleSystems
 
 					WindEffect = Math.Abs( WindEffect );
 
-					TotalForce += ( ParticleNormal - Force.Direction ) * (float)Math.Max( WindEffect * Force.Strength, Force.Strength * 0.1f );
+					TotalForce += ( ParticleNormal - Force.Direction ) * Math.Max( WindEffect * Force.Strength, Force.Strength * 0.1f );
 
 					if ( WindEffect > WindStrength )
 					{
