@@ -149,34 +149,34 @@ namespace ParticleSystems
 				Difference[2] = _Vertices[Quad + 2].Position.Y - Particle.Position.Y;
 				Difference[3] = _Vertices[Quad + 3].Position.Y - Particle.Position.Y;
 
-				Vector3 TotalFriction;
+				Vector3 CornerFriction;
 
 				if ( Difference[0] < 0 )
 				{
-					TotalFriction = _Vertices[Quad].Position - Particle.Position;
-					TotalFriction *= -Difference[0];
-					TotalDifference += TotalFriction;
+					CornerFriction = _Vertices[Quad].Position - Particle.Position;
+					CornerFriction *= -Difference[0];
+					TotalDifference += CornerFriction;
 				}
 
 				if ( Difference[1] < 0 )
 				{
-					TotalFriction = _Vertices[Quad + 1].Position - Particle.Position;
-					TotalFriction *= -Difference[1];
-					TotalDifference += TotalFriction;
+					CornerFriction = _Vertices[Quad + 1].Position - Particle.Position;
+					CornerFriction *= -Difference[1];
+					TotalDifference += CornerFriction;
 				}
 
 				if ( Difference[2] < 0 )
 				{
-					TotalFriction = _Vertices[Quad + 2].Position - Particle.Position;
-					TotalFriction *= -Difference[2];
-					TotalDifference += TotalFriction;
+					CornerFriction = _Vertices[Quad + 2].Position - Particle.Position;
+					CornerFriction *= -Difference[2];
+					TotalDifference += CornerFriction;
 				}
 
 				if ( Difference[3] < 0 )
 				{
-					TotalFriction = _Vertices[Quad + 3].Position - Particle.Position;
-					TotalFriction *= -Difference[3];
-					TotalDifference += TotalFriction;
+					CornerFriction = _Vertices[Quad + 3].Position - Particle.Position;
+					CornerFriction *= -Difference[3];
+					TotalDifference += CornerFriction;
 				}
 
 				//normalize so that friction is always between 1 and 0
@@ -212,55 +212,55 @@ namespace ParticleSystems
 
 				//Force normalization found to be more realistic than hard cutoff, though there had
 				//to be an additional offset
-				float FM = TotalForce.Length();
-				if ( FM > 1 )
+				float TotalForceMagnitude = TotalForce.Length();
+				if ( TotalForceMagnitude > 1 )
 				{
-					TotalForce /= FM;
+					TotalForce /= TotalForceMagnitude;
 				}
 
 				Particle.Position += ( ( TotalDifference * Orthogonality * _Gravity ) + TotalForce + ( Vector3.Down * _GravityEpsilon ) ) * _OverallSpeed;
 
 				//rotate normally
-				Vector3 RS = Particle.RotationSpeed;
+				Vector3 RotationSpeed = Particle.RotationSpeed;
 				if ( WindStrength > 0.2f )
 				{
-					RS *= 0.25f;
+					RotationSpeed *= 0.25f;
 				}
 
 				if ( Orthogonality < 0.2f )
 				{
-					RS *= 2.0f;
+					RotationSpeed *= 2.0f;
 				}
 
-				Vector3 RA = Particle.RotationAngles;
-				if ( RA.X < Math.PI * 2 )
+				Vector3 RotationAngles = Particle.RotationAngles;
+				if ( RotationAngles.X < Math.PI * 2 )
 				{
-					RA.X = RA.X + RS.X * _OverallSpeed;
+					RotationAngles.X = RotationAngles.X + RotationSpeed.X * _OverallSpeed;
 				}
 				else
 				{
-					RA.X = 0;
+					RotationAngles.X = 0;
 				}
 
-				if ( RA.Y < Math.PI * 2 )
+				if ( RotationAngles.Y < Math.PI * 2 )
 				{
-					RA.Y = RA.Y + RS.Y * _OverallSpeed;
+					RotationAngles.Y = RotationAngles.Y + RotationSpeed.Y * _OverallSpeed;
 				}
 				else
 				{
-					RA.Y = 0;
+					RotationAngles.Y = 0;
 				}
 
-				if ( RA.Z < Math.PI * 2 )
+				if ( RotationAngles.Z < Math.PI * 2 )
 				{
-					RA.Z = RA.Z + RS.Z * _OverallSpeed;
+					RotationAngles.Z = RotationAngles.Z + RotationSpeed.Z * _OverallSpeed;
 				}
 				else
 				{
-					RA.Z = 0;
+					RotationAngles.Z = 0;
 				}
 
-				Particle.RotationAngles = RA;
+				Particle.RotationAngles = RotationAngles;
 			}
 
 			base.Update();
