@@ -286,7 +286,7 @@ namespace ParticleSystems
 
 			//Create Transforms
 			Matrix Scale = Matrix.CreateScale( 0.2f );
-			Matrix Translation = Matrix.CreateTranslation( new Vector3( 0, 0, 0 ) );
+			Matrix Translation = Matrix.CreateTranslation( Vector3.Zero );
 
 			Matrix World = Matrix.Identity * Scale * Translation;
 
